@@ -1,0 +1,6 @@
+namespace Alretra.Rabbit.Gameplay
+{
+    public class NetworkPlayer : PlayerBase
+    {
+    }
+}

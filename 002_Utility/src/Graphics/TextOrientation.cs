@@ -1,0 +1,9 @@
+namespace Alretra.Rabbit.Graphics
+{
+    public enum TextOrientation
+    {
+        Left,
+        Center,
+        Right
+    }
+}

@@ -1,0 +1,8 @@
+namespace Alretra.Rabbit.Input
+{
+    public enum BufferMode : byte
+    {
+        Bufferd,
+        Unbuffered
+    }
+}

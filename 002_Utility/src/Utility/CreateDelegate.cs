@@ -1,0 +1,4 @@
+namespace Alretra.Rabbit.Utility
+{
+    public delegate T CreateDelegate<T>();
+}

@@ -1,0 +1,7 @@
+namespace Alretra.Rabbit.Utility
+{
+    public interface ILogger
+    {
+        void WriteLine(string Text);
+    }
+}

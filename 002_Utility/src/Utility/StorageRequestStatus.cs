@@ -1,0 +1,10 @@
+namespace Alretra.Rabbit.Utility
+{
+    public enum StorageRequestStatus : byte
+    {
+        Pending,
+        Sucess,
+        Faild,
+        Required
+    }
+}
