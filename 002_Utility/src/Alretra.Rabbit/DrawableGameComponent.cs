@@ -1,6 +1,5 @@
 using Microsoft.Xna.Framework;
 using Alretra.Rabbit.Graphics;
-using Alretra.Rabbit.Graphics.Models;
 using Microsoft.Xna.Framework.Graphics;
 using Alretra.Rabbit.Input;
 using Alretra.Rabbit.Gameplay;

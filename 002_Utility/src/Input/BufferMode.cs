@@ -3,6 +3,8 @@ namespace Alretra.Rabbit.Input
     public enum BufferMode : byte
     {
         Bufferd,
-        Unbuffered
+        Unbuffered,
+        Cache = Bufferd,
+        Current = Bufferd
     }
 }

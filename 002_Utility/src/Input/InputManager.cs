@@ -65,6 +65,17 @@ namespace Alretra.Rabbit.Input
             PerformanceMonitor.CloseBreakpoint("Input.Update");
         }
 
+        /// <summary>
+        /// Debugging keys: F1 shows or hides the PerformanceMonitor
+        /// </summary>
+        public void UpdateDebugKeys()
+        {
+            if (_key.IsHit(Keys.F1))
+            {
+                AlretraRabbit.Instance.PerfMonEnabled = !AlretraRabbit.Instance.PerfMonEnabled;
+            }
+        }
+
 
 
     }

@@ -13,8 +13,7 @@ namespace Alretra.Rabbit
 
         public AlretraGame()
         {
-            _graphics = new GraphicsDeviceManager(this);
-            Services.AddService(typeof(GraphicsDeviceManager), _graphics);
+            _graphics = graphics;
 
             this.Content.RootDirectory = "Content";
             _GameServicesComponent = new Microsoft.Xna.Framework.GamerServices.GamerServicesComponent(this);

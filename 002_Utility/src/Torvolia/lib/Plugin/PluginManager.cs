@@ -28,6 +28,10 @@ namespace Alretra.Rabbit.Plugin
 
         private void LoadAllPlugins()
         {
+            foreach (Assembly asm in AppDomain.CurrentDomain.GetAssemblies())
+            {
+                LoadPluginFromAssambly(asm);
+            }
         }
 
         private void LoadPluginFromAssambly(Assembly asm)
