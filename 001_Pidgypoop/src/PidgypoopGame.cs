@@ -7,15 +7,12 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using Microsoft.Xna.Framework.Net;
 using Microsoft.Xna.Framework.Storage;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Media;
 
-using Nez.Xmf;
 using DDW.Display;
 using DDW.V2D;
-using DDW.Texture.Packer;
 using Alretra.Rabbit;
 using Alretra.Rabbit.Gameplay;
 using Alretra.Rabbit.Utility;
@@ -95,7 +92,7 @@ namespace Alretra.Pidgypoop
 		protected override void LoadContent()
 		{
 			_MainFont = Content.Load<SpriteFont>("Fonts/Foo");
-            AlretraRabbit.Instance.SoundManager.LoadSounds("Content\\Sound\\Pidgypoop");
+            AlretraRabbit.Instance.SoundManager.LoadSounds("Content/Sound/Pidgypoop");
 			FontManager.Instance.AddFont("Ravie", Content.Load<SpriteFont>("Fonts/Ravie"));
 			FontManager.Instance.AddFont("Foo", _MainFont);
 
@@ -141,7 +138,7 @@ namespace Alretra.Pidgypoop
 					{
 						AlretraRabbit.Instance.SoundManager.PlayMusic("mus_menu");
 					}
-
+					screen = ScreenEnum.MenuIntro; // Update activates the menu's stage (after the intro) only in MenuIntro
 					break;
 
 				case ScreenEnum.Game:

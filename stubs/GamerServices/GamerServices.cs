@@ -90,6 +90,13 @@ namespace Microsoft.Xna.Framework.GamerServices
     {
         public static event EventHandler<SignedInEventArgs> SignedIn;
         public static event EventHandler<SignedOutEventArgs> SignedOut;
+        private static readonly SignedInGamer[] _SignedIn = new SignedInGamer[4];
+
+        /// <summary>The gamer signed in on that controller, null if none</summary>
+        internal static SignedInGamer Find(PlayerIndex index)
+        {
+            return _SignedIn[(int)index];
+        }
 
         public PlayerIndex PlayerIndex { get; private set; }
         public string Gamertag { get; private set; }
@@ -105,6 +112,7 @@ namespace Microsoft.Xna.Framework.GamerServices
         public static SignedInGamer SignIn(PlayerIndex index, string gamertag, bool live)
         {
             var gamer = new SignedInGamer { PlayerIndex = index, Gamertag = gamertag, IsSignedInToLive = live, Privileges = new GamerPrivileges { AllowOnlineSessions = live } };
+            _SignedIn[(int)index] = gamer;
             if (SignedIn != null)
                 SignedIn(null, new SignedInEventArgs { Gamer = gamer });
             return gamer;
@@ -113,6 +121,8 @@ namespace Microsoft.Xna.Framework.GamerServices
         /// <summary>Stand-in only: signs the gamer out again.</summary>
         public void SignOut()
         {
+            if (_SignedIn[(int)PlayerIndex] == this)
+                _SignedIn[(int)PlayerIndex] = null;
             if (SignedOut != null)
                 SignedOut(null, new SignedOutEventArgs { Gamer = this });
         }

@@ -4,7 +4,6 @@ using DDW.Display;
 using Alretra.Pidgypoop.Gui;
 using Alretra.Rabbit;
 using Alretra.Rabbit.Gameplay;
-using Alretra.Rabbit.Logging;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using DDW.V2D;
@@ -12,7 +11,6 @@ using Microsoft.Xna.Framework.Input;
 using Alretra.Pidgypoop.Entitys;
 using Microsoft.Xna.Framework.GamerServices;
 using V2DRuntime.Components;
-using Alretra.Pidgypoop.Coins;
 using Highscores2;
 
 namespace Alretra.Pidgypoop

@@ -2,10 +2,8 @@ using System;
 using DDW.V2D;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using Alretra.Rabbit.Sound;
 using Alretra.Rabbit;
 using Box2D.XNA;
-using Alretra.Rabbit.PlayerStorage;
 using DDW.Display;
 
 namespace Alretra.Pidgypoop.Entitys

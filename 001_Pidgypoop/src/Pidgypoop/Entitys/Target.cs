@@ -9,7 +9,6 @@ using Alretra.Pidgypoop.Gui;
 using Alretra.Rabbit;
 using System.IO;
 using Alretra.Rabbit.Gameplay;
-using Alretra.Rabbit.Logging;
 
 namespace Alretra.Pidgypoop.Entitys
 {

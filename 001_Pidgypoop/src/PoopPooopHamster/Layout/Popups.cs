@@ -177,7 +177,7 @@ namespace Alretra.Pidgypoop.Gui
                 return;
             }
 
-            if (_Id < AchievementEnum.Poop500_times && ac.IsDone(_Id))
+            if (_Id < AchievementEnum.Eiffelturm && ac.IsDone(_Id))
             {                
                     _Text.Text = ac.GetName(_Id) + Environment.NewLine + "Done";
             }

@@ -5,7 +5,7 @@ using Microsoft.Xna.Framework.Graphics;
 using DDW.V2D;
 using Alretra.Pidgypoop.Entitys;
 using V2DRuntime.Components;
-using DDW.Utility;
+using Utility = Alretra.Rabbit.Utility;
 using Microsoft.Xna.Framework.Input;
 using DDW.Display;
 using Alretra.Pidgypoop.Gui;
@@ -15,7 +15,6 @@ using Alretra.Rabbit;
 using Highscores2;
 using Box2D.XNA;
 using Alretra.Rabbit.Gameplay;
-using Alretra.Rabbit.Utility.Storage;
 using Microsoft.Xna.Framework.Media;
 using Sprite = DDW.Display.Sprite;
 
@@ -185,9 +184,9 @@ namespace Alretra.Pidgypoop
             Highscores2.Storage.Instance.StartLoading();
             Highscores2.Storage.Instance.NewHighscoreFound += Instance_NewHighscoreFound;
 
-            LevelLoader.LoadLevel("Content\\levelinfo.xml", _Spawn);
-            Target.Spawns = SpawnLoader.GetElements("Content\\Spawn.xml");
-            var _SpawnGroups = SpawnGroupLoader.GetAll("Content\\spawn-groups.xml");
+            LevelLoader.LoadLevel("Content/levelinfo.xml", _Spawn);
+            Target.Spawns = SpawnLoader.GetElements("Content/Spawn.xml");
+            var _SpawnGroups = SpawnGroupLoader.GetAll("Content/spawn-groups.xml");
             foreach (var item in _SpawnGroups)
             {
                 _Spawn.AddGroup(item.Group, item.ObjectName, item.Distance);

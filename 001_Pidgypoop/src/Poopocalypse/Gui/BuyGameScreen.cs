@@ -6,10 +6,8 @@ using Microsoft.Xna.Framework.Input;
 using DDW.Display;
 using DDW.V2D;
 using Alretra.Rabbit;
-using DDW.Data.Stream;
 using V2DRuntime.Display;
 using Alretra.Pidgypoop.Entitys;
-using Alretra.Rabbit.Logging;
 
 namespace Alretra.Pidgypoop.Gui
 {

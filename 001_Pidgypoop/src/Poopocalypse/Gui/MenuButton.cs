@@ -8,7 +8,6 @@ using Microsoft.Xna.Framework.Input;
 using V2DRuntime.Display;
 using Alretra.Rabbit;
 using Alretra.Rabbit.Gameplay;
-using Alretra.Rabbit.Logging;
 using Alretra.Pidgypoop.Entitys;
 
 namespace Alretra.Pidgypoop.Gui

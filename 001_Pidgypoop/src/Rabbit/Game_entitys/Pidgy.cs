@@ -8,11 +8,8 @@ using Microsoft.Xna.Framework.Graphics;
 using V2DRuntime.Components;
 using Alretra.Rabbit.Utility;
 using Alretra.Pidgypoop;
-using Alretra.Rabbit.Sound;
-using VexPipelineReader;
 using Box2D.XNA;
 using DDW.Display;
-using Alretra.Rabbit.PlayerStorage;
 
 namespace Alretra.Pidgypoop.Entitys
 {

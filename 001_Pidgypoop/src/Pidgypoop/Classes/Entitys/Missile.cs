@@ -1,8 +1,6 @@
 using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using Alretra.TextureAPI;
-using Alretra.TextureAPI.Animation;
 using DDW.Display;
 using DDW.V2D;
 using Alretra.Rabbit;

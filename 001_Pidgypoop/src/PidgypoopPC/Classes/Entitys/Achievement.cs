@@ -6,10 +6,7 @@ using DDW.V2D;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Content;
-using Alretra.Rabbit.Entitys;
 using Alretra.Rabbit.Gameplay;
-using Alretra.TextureAPI;
-using Alretra.TextureAPI.Animation;
 using System.IO;
 using Microsoft.Xna.Framework.GamerServices;
 

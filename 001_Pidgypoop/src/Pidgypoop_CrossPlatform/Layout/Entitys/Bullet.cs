@@ -5,6 +5,7 @@ using Microsoft.Xna.Framework;
 using DDW.V2D;
 using Box2D.XNA;
 using DDW.Display;
+using Alretra.Rabbit.Utility;
 
 namespace Alretra.Pidgypoop.Entitys
 {

@@ -1,7 +1,5 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using Alretra.TextureAPI;
-using Alretra.TextureAPI.Animation;
 using DDW.Display;
 using DDW.V2D;
 using Alretra.Rabbit;
