@@ -1,6 +1,8 @@
 // Stand-in for V2D's DDW.Display.DisplayObjectContainer (and Sprite), written from its callers: children
 // by name, and a timeline: frames, a playhead that plays at the frame rate or stops, each child on a range
 // of its parent's frames and updated and drawn only there, PlayheadWrap raised when a playing timeline wraps.
+// Only animation clips ("anim" in the view) advance by themselves; other clips hold their frame (a stop()
+// on every frame, as in the Flash art).
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
@@ -176,7 +178,7 @@ namespace DDW.Display
                 if (obj.Parent == this && obj.Visible && obj.isActive && IsOnFrame(obj))
                     obj.Update(gameTime);
             }
-            if (_Playing && _FrameCount > 1)
+            if (_Playing && instance.Animated && _FrameCount > 1)
             {
                 _FrameTime += (float)gameTime.ElapsedGameTime.TotalSeconds;
                 while (_FrameTime >= 1f / FrameRate)
