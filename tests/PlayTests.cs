@@ -91,6 +91,37 @@ namespace Poopocalypse.Tests
         }
 
         [Fact]
+        public void PoopDamagesAndKillsTargetsScoringWithTheMultiplier()
+        {
+            using (var d = new GameDriver())
+            {
+                var game = StartGame(d);
+                var punk = Spawn<Target>(game, "target_punk", new Vector2(900, 600));
+                var poop = Poop.BasePoop.Create<Poop>();
+                poop.Power = 1f;
+                game.Score = 0;
+                game.Multi = 2;
+
+                punk.Collision(poop, EntityType.Poop);
+                Assert.Equal(100f, game.Score);
+                Assert.Equal(5f, punk.Hp);
+                Assert.Equal(1u, punk.CurChildFrame);
+
+                punk.Collision(poop, EntityType.Poop);
+                Assert.True(punk.Death);
+                Assert.Equal(4u, punk.CurChildFrame);
+                Assert.Equal(400f, game.Score);
+                Assert.Equal(8f, game.Multi);
+                var ach = (Achievement)AlretraRabbit.Instance.PlayerManager.ActivePlayer.Storage["achievement"];
+                Assert.Equal(1, ach.QueryValue(AchievementEnum.Kills));
+                Assert.Equal(1, ach.QueryValue(AchievementEnum.Punks));
+
+                punk.Collision(poop, EntityType.Poop);
+                Assert.Equal(400f, game.Score);
+            }
+        }
+
+        [Fact]
         public void SoldierFiresAMissileThatHurtsPidgy()
         {
             using (var d = new GameDriver())
