@@ -135,6 +135,14 @@ namespace Poopocalypse.Tests
                     d.Run(0.05);
                 }
                 Assert.True(pidgy.Hp < pidgy.MaxHp);
+
+                Hold(d, Keys.R, 0.05);
+                d.Press(Keys.Up, Keys.Enter);
+                d.Run(0.4);
+                Assert.NotNull(d.Screen<MenuScreen>());
+                d.WaitForStage();
+                Assert.True(V2DGame.stage.isActive);
+                Assert.Equal(1u, d.Screen<MenuScreen>().CurChildFrame);
             }
         }
 
