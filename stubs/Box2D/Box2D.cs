@@ -29,7 +29,6 @@ namespace Box2D.XNA
     {
         public float mass;
         public Vector2 center;
-        public float I;
     }
 
     public class Fixture
@@ -113,7 +112,6 @@ namespace Box2D.XNA
         }
 
         public void SetActive(bool flag) { _Active = flag; }
-        public bool IsActive() { return _Active; }
         public void SetUserData(object data) { _UserData = data; }
         public object GetUserData() { return _UserData; }
         public void GetMassData(out MassData massData) { massData = _MassData; }

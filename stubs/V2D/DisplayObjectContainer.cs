@@ -4,6 +4,7 @@
 // Only animation clips ("anim" in the view) advance by themselves; other clips hold their frame (a stop()
 // on every frame, as in the Flash art).
 using System.Collections.Generic;
+using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using DDW.V2D;
@@ -57,8 +58,6 @@ namespace DDW.Display
         }
 
         public uint CurChildFrame { get { return _Frame; } }
-        public uint FrameCount { get { return _FrameCount; } }
-        public bool IsPlaying { get { return _Playing; } }
 
         public IEnumerator<DisplayObject> GetEnumerator()
         {
@@ -71,7 +70,6 @@ namespace DDW.Display
             return obj.FrameStart <= _Frame && _Frame <= obj.FrameEnd;
         }
 
-        public void Play() { _Playing = true; }
         public void Stop() { _Playing = false; }
 
         public void PlayAll()
@@ -211,10 +209,8 @@ namespace DDW.Display
         public override void Draw(SpriteBatch batch)
         {
             base.Draw(batch);
-            List<DisplayObject> ordered = new List<DisplayObject>(children);
-            // stable: by depth group, then in the order they were placed
-            ordered.Sort((a, b) => a.DepthGroup != b.DepthGroup ? a.DepthGroup.CompareTo(b.DepthGroup) : children.IndexOf(a).CompareTo(children.IndexOf(b)));
-            foreach (DisplayObject obj in ordered)
+            // by depth group, then in the order they were placed (OrderBy is stable)
+            foreach (DisplayObject obj in children.OrderBy(c => c.DepthGroup).ToList())
             {
                 if (obj.Visible && IsOnFrame(obj))
                     obj.Draw(batch);

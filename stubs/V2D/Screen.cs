@@ -50,7 +50,7 @@ namespace DDW.Display
 
         internal static DisplayObject CreateObject(Texture2D texture, V2DInstance inst)
         {
-            Screen screen = _Loading ?? (V2DGame.stage == null ? null : V2DGame.stage.GetCurrentScreen());
+            Screen screen = Current;
             if (screen == null)
                 return new Sprite(texture, inst);
             return screen.CreateDefaultObject(texture, inst);
