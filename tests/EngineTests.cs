@@ -89,6 +89,37 @@ namespace Poopocalypse.Tests
         }
 
         [Fact]
+        public void InsertedAndReplacedChildrenChangeParentAndWorld()
+        {
+            var left = new ScreenElement { LocalPosition = new Vector2(10, 0) };
+            var right = new ScreenElement { LocalPosition = new Vector2(50, 0) };
+            var child = new ScreenElement();
+            var leaf = new ScreenElement();
+            child.Add(leaf);
+            Assert.Equal(0, leaf.WorldPosition.X);
+            left.Add(child);
+            Assert.Equal(10, leaf.WorldPosition.X);
+
+            right.Insert(0, child);
+            Assert.Same(right, child.Parent);
+            Assert.Empty(left);
+            Assert.Equal(50, leaf.WorldPosition.X);
+
+            var other = new ScreenElement();
+            left.Add(other);
+            right[0] = other;
+            Assert.Null(child.Parent);
+            Assert.Empty(left);
+            Assert.Equal(50, other.WorldPosition.X);
+        }
+
+        [Fact]
+        public void RectangleIsCenteredOnThePoint()
+        {
+            Assert.Equal(new Rectangle(40, 45, 20, 10), new Rectangle(100, 100, 20, 10).CenterRectangle(50, 50));
+        }
+
+        [Fact]
         public void DrawOrderSortsChildren()
         {
             var root = new ScreenElement();
@@ -149,7 +180,7 @@ namespace Poopocalypse.Tests
                 Assert.True(key.IsPressed(Keys.Space, BufferMode.Unbuffered));
                 key.Update();
                 Assert.False(key.IsHit(Keys.Space));
-                Assert.True(key.IsReleased(Keys.Space, PlayerIndex.One));
+                Assert.False(key.IsReleased(Keys.Space, PlayerIndex.One));
             }
             finally
             {
@@ -157,6 +188,9 @@ namespace Poopocalypse.Tests
             }
             key.Update();
             Assert.False(key.IsPressed(Keys.Space));
+            Assert.True(key.IsReleased(Keys.Space, PlayerIndex.One));
+            key.Update();
+            Assert.False(key.IsReleased(Keys.Space, PlayerIndex.One));
         }
 
         [Fact]
@@ -209,6 +243,25 @@ namespace Poopocalypse.Tests
             SignedInGamer.SignIn(PlayerIndex.Three, "Tester", live);
             player.Storage.RequestReady();
             Assert.Equal(live ? 7 : 0, item.Count);
+        }
+
+        [Fact]
+        public void PlayerStorageOpensAgainAfterAFailedOpen()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "rabbit-" + Guid.NewGuid());
+            Directory.CreateDirectory(folder);
+            string blocked = Path.Combine(folder, "file");
+            File.WriteAllText(blocked, "");
+            Environment.SetEnvironmentVariable("XNA_STORAGE_FOLDER", blocked);
+            var player = AlretraRabbit.Instance.PlayerManager[PlayerIndex.Four];
+            player.Storage.RegisterStorageItem(new CountItem());
+            SignedInGamer.SignIn(PlayerIndex.Four, "Tester", true);
+            player.Storage.RequestReady();
+            Assert.False(player.Storage.Ready);
+
+            Environment.SetEnvironmentVariable("XNA_STORAGE_FOLDER", folder);
+            player.Storage.RequestReady();
+            Assert.True(player.Storage.Ready);
         }
 
         [Fact]

@@ -118,6 +118,9 @@ namespace Poopocalypse.Tests
 
                 punk.Collision(poop, EntityType.Poop);
                 Assert.Equal(400f, game.Score);
+
+                var plain = new Target(null, SymbolImport.FindDefinition("target_punk").Copy("target"));
+                Assert.Equal("target", plain.Name);
             }
         }
 
@@ -143,6 +146,11 @@ namespace Poopocalypse.Tests
                 d.WaitForStage();
                 Assert.True(V2DGame.stage.isActive);
                 Assert.Equal(1u, d.Screen<MenuScreen>().CurChildFrame);
+
+                AlretraRabbit.Instance.PlayerManager.SetActivePlayer(PlayerIndex.One);
+                var ach = (Achievement)AlretraRabbit.Instance.PlayerManager.ActivePlayer.Storage["achievement"];
+                ach.Add(AchievementEnum.Kills, 5);
+                Assert.False(game.GetChildByName("achievementpopup").Visible);
             }
         }
 

@@ -365,7 +365,7 @@ namespace Alretra.Rabbit.Graphics
             element._Parent = this;
             RequreSort = true;
 
-            element._WorldIsValid = false;
+            element.WorldInvalid();
             element.UpdateWorldPos();
         }
 
@@ -452,9 +452,14 @@ namespace Alretra.Rabbit.Graphics
             if (_Childs == null) {
                 _Childs = new List<ScreenElement>();
             }
+            if (element.Parent != null)
+            {
+                element.Parent.Remove(element);
+            }
             element._Parent = this;
             _Childs.Insert(index, element);
             RequreSort = true;
+            element.WorldInvalid();
         }
 
         public void RemoveAt(int index)
@@ -480,10 +485,17 @@ namespace Alretra.Rabbit.Graphics
                 if (_Childs == null) { _Childs = new List<ScreenElement>();}
                 if (value._Parent != this)
                 { 
+                    if (value._Parent != null) { value._Parent.Remove(value); }
                     value._Parent = this; 
+                }
+                if (_Childs[index] != null && _Childs[index] != value)
+                {
+                    _Childs[index]._Parent = null;
+                    _Childs[index].WorldInvalid();
                 }
                 RequreSort = true;
                 _Childs[index] = value;
+                value.WorldInvalid();
             }
         }
 

@@ -304,7 +304,7 @@ namespace Alretra.Rabbit.Input
                 current = Keyboard.GetState(player);
             }
 
-            if (current.IsKeyDown(button) && prev.IsKeyDown(button))
+            if (current.IsKeyUp(button) && prev.IsKeyDown(button))
             {
                 return true;
             }

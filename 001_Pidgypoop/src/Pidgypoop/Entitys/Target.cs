@@ -71,7 +71,8 @@ namespace Alretra.Pidgypoop.Entitys
                 ShootTime = Spawns[spawnKey].ShootTime;
             }
 
-            switch (words[1].ToLower())
+            string kind = words.Length > 1 ? words[1] : "";
+            switch (kind.ToLower())
             {
                 case "punk":
                     _AchievmentId = AchievementEnum.Punks;
@@ -105,7 +106,7 @@ namespace Alretra.Pidgypoop.Entitys
             }
             if (Landmark)
             {
-                _AchievmentId = Achievement.Lookup(words[1]);
+                _AchievmentId = Achievement.Lookup(kind);
             }
             if (_AchievmentId != AchievementEnum.Count)
             {

@@ -206,6 +206,7 @@ namespace Alretra.Pidgypoop
             }
             Highscores2.Storage.Instance.NewHighscoreFound -= new HighscoreEventHandler(Instance_NewHighscoreFound);
             AlretraRabbit.Instance.PlayerManager.ActivePlayerChanged -= new GamePadPlayerEvent(PlayerManager_ActivePlayerChanged);
+            Achievement.AchievmentUnlocet -= new AchievmentUnlocetDelegate(Instance_AchievmentUnlocet);
         }
         
         void PlayerManager_ActivePlayerChanged(GamePadPlayer player)

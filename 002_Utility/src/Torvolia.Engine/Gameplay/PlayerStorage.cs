@@ -78,9 +78,15 @@ namespace Alretra.Rabbit.Gameplay
                 {
                     _Dev.BeginOpenContainer(AlretraRabbit.Instance.GameName, new AsyncCallback(EndOpenContainer), null);
                 }
+                else
+                {
+                    _RequestRunning = false;
+                }
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                _RequestRunning = false;
+                ShowSorry(e);
             }
         }
 
@@ -99,8 +105,10 @@ namespace Alretra.Rabbit.Gameplay
                 _RequestRunning = false;
                 LoadAllStorageItem();
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                _RequestRunning = false;
+                ShowSorry(e);
             }
         }
 

@@ -318,7 +318,7 @@ namespace Alretra.Rabbit.Utility
 
         public static Rectangle CenterRectangle(this Rectangle r, int x, int y)
         {
-            return new Rectangle(x - r.Center.X, y - r.Center.Y, r.Width, r.Height);
+            return new Rectangle(x - r.Width / 2, y - r.Height / 2, r.Width, r.Height);
         }
     }
 
