@@ -208,7 +208,7 @@ namespace Alretra.Pidgypoop
                     this.cloudWidthBuffer = this.menuClouds.Width;
                 if (this.menuClouds.Position.X + this.cloudWidthBuffer - 1280.0f < 0.0f)
                     this.menuClouds.Position = this.menuClouds.Position + new Vector2(this.cloudWidthBuffer - 1280.0f, 0.0f);
-                if ((double)this.menuClouds.Position.X > 0.0)
+                if (this.menuClouds.Position.X > 0.0)
                     this.menuClouds.Position = this.menuClouds.Position - new Vector2(this.cloudWidthBuffer - 1280.0f, 0.0f);
             }
             base.Update(gameTime);

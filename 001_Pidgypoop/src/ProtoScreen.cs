@@ -393,7 +393,7 @@ namespace Alretra.Pidgypoop
                     return _MultiPoopOutline;
                 case "pause_menu":
                     _PauseMenue = new Sprite(texture, inst);
-                    _PauseMenue.DepthGroup = SplashTimeSoundIntervall;
+                    _PauseMenue.DepthGroup = 10;
                     return _PauseMenue;
                 case "missile_":
                     Sprite tmps = new Sprite(texture, inst);
@@ -525,9 +525,9 @@ namespace Alretra.Pidgypoop
             {
                 debugcounter++;
             }
-            while (AddQuery.Count > 0)
+            while (AddQueue.Count > 0)
             {
-                AddChild(AddQuery.Dequeue());
+                AddChild(AddQueue.Dequeue());
             }
             KeyboardState ks = Microsoft.Xna.Framework.Input.Keyboard.GetState();
 
@@ -605,7 +605,7 @@ namespace Alretra.Pidgypoop
                     }
                 }
             }
-            _TxtLandmarkDistance.Text = ((Math.Ceiling((double)((_Spawn.DistanceToSageEnd + 2000) * 0.0006f)) * 0.1).ToString("0.0 km"));
+            _TxtLandmarkDistance.Text = ((Math.Ceiling((_Spawn.DistanceToSageEnd + 2000) * 0.0006f) * 0.1).ToString("0.0 km"));
             if (_Spawn.DistanceToSageEnd < 0)
             {
                 GetChildByName("GameNextLandmark").Visible = false;
@@ -827,6 +827,6 @@ namespace Alretra.Pidgypoop
         {
         }
 
-        public Queue<DisplayObject> AddQuery = new Queue<DisplayObject>();
+        public Queue<DisplayObject> AddQueue = new Queue<DisplayObject>();
     }
 }

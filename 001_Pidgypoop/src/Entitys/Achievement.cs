@@ -65,7 +65,7 @@ namespace Alretra.Pidgypoop.Entitys
 
         static public event AchievmentUnlocetDelegate AchievmentUnlocet;
 
-        private Item[] _Items = new Item[28];
+        private Item[] _Items = new Item[(int)AchievementEnum.Count];
 
         public Achievement()
         {
@@ -160,7 +160,7 @@ namespace Alretra.Pidgypoop.Entitys
                     break;
             }
 
-            if ((int)id > 11)
+            if (id > AchievementEnum.Cars)
                 item.Steps = new double[] { 1 };
 
             _Items[(int)id] = item;
@@ -214,7 +214,7 @@ namespace Alretra.Pidgypoop.Entitys
         public string GetText(AchievementEnum id)
         {
             string name = GetName(id);
-            if ((int)id > 11)
+            if (id > AchievementEnum.Cars)
             {
                 int step = QueryStep(id);
                 if(step >0)
@@ -241,7 +241,7 @@ namespace Alretra.Pidgypoop.Entitys
             string name = GetName(id);
             int step = QueryStep(id);
 
-            if ((int)id > 11)
+            if (id > AchievementEnum.Cars)
             {
                 if (step > 0)
                     return name;

@@ -504,7 +504,7 @@ namespace Alretra.Pidgypoop.Entitys
             Speed = new Vector2(5f, 0);
             _Rotation = 0f;
             Rotation = 0f;
-            PlaySubAnim(7);
+            PlaySubAnim((uint)PidgyAnim.Fly);
             _AnimState = PidgyAnim.Fly;
             _DeathTime = 0f;
             Hp = MaxHp;
@@ -554,7 +554,7 @@ namespace Alretra.Pidgypoop.Entitys
 
             if (!pop.IsOnStage)
             {
-                ProtoScreen.Instance.AddQuery.Enqueue(pop);
+                ProtoScreen.Instance.AddQueue.Enqueue(pop);
             }
         }
 

@@ -16,7 +16,7 @@ namespace Alretra.Pidgypoop.Entitys
 		private float _stageDistance;
 		private float _spawnGroupDistance;
 		private bool _firstSpawn;
-		private Queue<SpawnElement<string>> _SpawnQuery = new Queue<SpawnElement<string>>();
+		private Queue<SpawnElement<string>> _SpawnQueue = new Queue<SpawnElement<string>>();
 		private Dictionary<string, SpawnGroup<string>> _Groups = new Dictionary<string, SpawnGroup<string>>();
 		private string _lastSpawnName;
 		private SpawnStage<string> _Stage;
@@ -147,9 +147,9 @@ namespace Alretra.Pidgypoop.Entitys
 			string nextSpawn;
 			bool isNewStage = false;
 			
-			if (_SpawnQuery.Count > 0)
+			if (_SpawnQueue.Count > 0)
 			{
-				SpawnElement<string> def = _SpawnQuery.Dequeue();
+				SpawnElement<string> def = _SpawnQueue.Dequeue();
 				nextSpawn = def.Def;
 				_nextSpawnDis = def.Distance - _spawnGroupDistance;
 
@@ -182,8 +182,8 @@ namespace Alretra.Pidgypoop.Entitys
 
 				if (_Groups.ContainsKey(nextSpawn))
 				{
-					_Groups[nextSpawn].FillQuery(_SpawnQuery);
-					SpawnElement<string> def = _SpawnQuery.Dequeue();
+					_Groups[nextSpawn].FillQueue(_SpawnQueue);
+					SpawnElement<string> def = _SpawnQueue.Dequeue();
 					nextSpawn = def.Def;
 
 					float dist = _nextSpawnDis;
@@ -218,7 +218,7 @@ namespace Alretra.Pidgypoop.Entitys
 			_distFromLastSpawn = 0;
 			_stageDistance = 0;
 			_nextSpawnDis = 0;
-			_SpawnQuery.Clear();
+			_SpawnQueue.Clear();
 			StageId = 0;
 			CalcNextSpawn();
 		}

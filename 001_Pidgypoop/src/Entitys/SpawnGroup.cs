@@ -19,12 +19,12 @@ namespace Alretra.Pidgypoop.Entitys
             Elements.Sort();
         }
 
-        public void FillQuery(Queue<SpawnElement<T>> query)
+        public void FillQueue(Queue<SpawnElement<T>> queue)
         {
             if (!IsSorted) Sort();
 
             foreach (SpawnElement<T> child in Elements)
-                query.Enqueue(child);
+                queue.Enqueue(child);
         }
 
     }

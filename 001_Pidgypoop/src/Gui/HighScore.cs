@@ -101,7 +101,7 @@ namespace Alretra.Pidgypoop.Gui
                 _Lines.Add(line);
                 line.Position = new Vector2(125f, 190 + n * 46);
                 line.Place = n + 1;
-                line.Scor = highscores[n].Score;
+                line.Score = highscores[n].Score;
                 line.Distance = highscores[n].Statistic;
                 line.Name = highscores[n].Gamertag;
                 line.Sight = int.Parse(highscores[n].Note);

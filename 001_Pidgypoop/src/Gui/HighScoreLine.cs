@@ -51,7 +51,7 @@ namespace Alretra.Pidgypoop.Gui
 					txtName.Text = name;
 			}
 		}
-		public int Scor
+		public int Score
 		{
 			get { return score; }
 			set
@@ -70,7 +70,7 @@ namespace Alretra.Pidgypoop.Gui
 				dist = value;
 
 				if (txtDist != null) 
-					txtDist.Text = (((float)dist) * .00006f).ToString("0.0 km");
+					txtDist.Text = (dist * .00006f).ToString("0.0 km");
 			}
 		}
 		public int Sight
@@ -97,7 +97,7 @@ namespace Alretra.Pidgypoop.Gui
 			txtPlace.Text = place.ToString();
 			txtName.Text = name;
 			txtScore.Text = score.ToString(",0");
-			txtDist.Text = ((float)dist * .00006f).ToString("0.0 km");
+			txtDist.Text = (dist * .00006f).ToString("0.0 km");
 			txtSights.Text = sights.ToString();
 
 			base.Initialize();

@@ -21,7 +21,7 @@ namespace Alretra.Rabbit.Graphics
         public static void Preload(ContentManager mgr)
         {
             if (_IsLoaded) { return; }
-            Type preloader = typeof(IPerload);
+            Type preloader = typeof(IPreload);
 
             foreach (Type t in Assembly.GetExecutingAssembly().GetTypes())
             {
@@ -46,7 +46,7 @@ namespace Alretra.Rabbit.Graphics
         public static void Unload()
         {
             if (!_IsLoaded) { return; }
-            Type preload = typeof(IPerload);
+            Type preload = typeof(IPreload);
             foreach (Type t in Assembly.GetExecutingAssembly().GetTypes())
             {
                 foreach (Type Inter in t.GetInterfaces())
