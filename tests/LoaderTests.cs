@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using Alretra.Pidgypoop;
 using Alretra.Pidgypoop.Entitys;
@@ -51,7 +52,8 @@ namespace Poopocalypse.Tests
             Assert.False(spawn.IsSpawnReady());
 
             spawn.AddDistance(20001);
-            Assert.NotNull(spawn.PullSpawn());
+            do Assert.NotNull(spawn.PullSpawn());       // members of a group picked before come first
+            while (spawn.StageId == 0 && spawn.IsSpawnReady());
             Assert.Equal(1, spawn.StageId);
             Assert.Equal("town", spawn.Stage.Background);
             spawn.AddDistance(501);
@@ -65,7 +67,13 @@ namespace Poopocalypse.Tests
         public void SpawnsComeFromTheStagesWeights()
         {
             var spawn = LoadSpawn();
-            var names = Enumerable.Range(0, 25).Select(i => { spawn.AddDistance(700); return spawn.PullSpawn().InstanceName; }).ToList();
+            var names = new List<string>();
+            while (names.Count < 25)                     // as the game: a step a frame, a spawn when one is ready
+            {
+                spawn.AddDistance(10);
+                if (spawn.IsSpawnReady())
+                    names.Add(spawn.PullSpawn().InstanceName);
+            }
             Assert.Equal(0, spawn.StageId);
             Assert.DoesNotContain("enemy_tank", names);
             Assert.DoesNotContain("target_liberty", names);
